@@ -39,5 +39,9 @@ public class DealWithFilesTests
 
         Assert.Equal(0, FileServerExtendProc.DealWithFiles("cp a b", ref strErr));
         Assert.StartsWith("创建新进程时出现异常，", strErr);
+
+        File.Copy(Stub, "NotFileServerProcedure.exe", true);
+        Assert.Equal(0, FileServerExtendProc.DealWithFiles(Path.GetFullPath("NotFileServerProcedure.exe") + " missing.txt copy.txt", ref strErr));
+        Assert.StartsWith("创建新进程时出现异常，", strErr);
     }
 }

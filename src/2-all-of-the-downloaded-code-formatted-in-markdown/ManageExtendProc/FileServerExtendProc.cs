@@ -39,6 +39,10 @@ namespace U8FileServerExtendProc
 
                 fileName = cmdLine.Substring(0, cmdLine.ToLower().IndexOf("FileServerProcedure.exe".ToLower()) + "FileServerProcedure.exe".Length);
                 arguments = cmdLine.Replace(fileName, "");
+                if (!fileName.Substring(fileName.LastIndexOfAny(new[] { '\\', '/' }) + 1).Equals("FileServerProcedure.exe", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new Exception("只能启动FileServerProcedure.exe：" + fileName);
+                }
 
                 process.StartInfo.FileName = fileName;
                 process.StartInfo.Arguments = arguments;
