@@ -14,11 +14,11 @@ namespace U8FileServerExtendProc
             strErr = "";
             try
             {
-                if (FileServerExtendProc.CreateProcess(cmdLine) == 1)
+                if (CreateProcess(cmdLine) == 1)
                 {
                     return 1;
                 }
-                strErr = FileServerExtendProc.GetErrLog();
+                strErr = GetErrLog();
                 return 0;
             }
             catch (Exception exception)
